@@ -19,7 +19,7 @@ public GameObject explosion;
 		  if(dist < 7.5f) {
 		    GAME_MANAGER.manager.takeHealth(5);
 		  }
-		  foreach(var p in GAME_MANAGER.manager.props) {
+		  foreach(Transform p in GAME_MANAGER.manager.props) {
 		    if(p.transform.name=="BARREL" || p.transform.name=="CART") {
 		      var d = Vector3.Distance( transform.position, p.position );
 		      // Props are only flung when the worm is not jumping, and the check is against the

@@ -3,13 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
-public enum GameState
-{
-	Menu,
-	Play,
-	Death
-}
-
 public class GAME_MANAGER : MonoBehaviour
 {
 	[Header ("App Settings")]
