@@ -105,10 +105,10 @@ public class GAME_MANAGER : MonoBehaviour
 		}
 	}
 
-	void StartGame ()
+	void StartGame (int index)
 	{
 
-		currentWorm = wormTypes [Random.Range (0, wormTypes.Count)];
+		currentWorm = wormTypes [index];
 		myMass = currentWorm.startingMass;
 
 		screen.game.SetActive (true);
@@ -327,9 +327,7 @@ public class GAME_MANAGER : MonoBehaviour
 						var p = Instantiate (Debris, worm.segments [0].position, Random.rotation) as GameObject;
 						Destroy(p, 5);
 						nextFire = Time.time + fireRate;
-						// Int range (0, 1) always yields 0, so only the first building sound
-						// plays.
-						soundManager.buildingD [Random.Range (0, 1)].Play ();
+						soundManager.buildingD [Random.Range (0, soundManager.buildingD.Count)].Play ();
 						camMan.screenShake = 0.7f;
 					}
 				}
@@ -485,6 +483,7 @@ public class GAME_MANAGER : MonoBehaviour
 	public void wormDeath ()
 	{
 		gameState = GameState.Death;
+		CancelInvoke ();
 		screen.game.SetActive (false);
 		screen.death.SetActive (true);
 		ScoreText.text = score.ToString ();
@@ -640,6 +639,7 @@ public class GAME_MANAGER : MonoBehaviour
 			tutorial.SetActive (false);
 			tutorialNeeded = false;
 			input.jumping = true;
+			worm.stiff = true;
 			Invoke ("RemoveStiff", (0.2f * currentWorm.jumpPower));
 			soundManager.breach.Play ();
 			// Power is capped at 1, so a tilt jerk of 0.4 gives a weaker jump than any value of 1
@@ -690,7 +690,7 @@ public class GAME_MANAGER : MonoBehaviour
 		screen.menu_main.SetActive (true);
 		screen.menu_pick.SetActive (true);
 		screen.menu.SetActive (false);
-		StartGame ();
+		StartGame (Random.Range (0, wormTypes.Count));
 
 	}
 
@@ -722,7 +722,7 @@ public class GAME_MANAGER : MonoBehaviour
 		screen.menu_pick.SetActive (true);
 		screen.menu.SetActive (false);
 		screen.backButton.SetActive (true);
-		StartGame ();
+		StartGame (index);
 
 	}
 
