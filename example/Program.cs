@@ -74,22 +74,29 @@ public static class Example
 	static string P (float v) => v.ToString ("0.0", CultureInfo.InvariantCulture);
 	static string P (Vector3 v) => "(" + P (v.x) + ", " + P (v.y) + ", " + P (v.z) + ")";
 
+	static string Heading (Transform t) => P (Mathf.Atan2 (t.forward.x, t.forward.z) * Mathf.Rad2Deg);
+
+	/// <summary>The screen. Sounds have no length here: each shows once, after the command that played it.</summary>
 	public static string Show ()
 	{
 		var g = game;
 		var s = g.screen;
+		var sounds = new[] { g.soundManager.breach, g.soundManager.landing }.Concat (g.soundManager.roars).Concat (g.soundManager.hurts).Concat (g.soundManager.buildingD).Where (a => a.isPlaying).ToList ();
+		sounds.ForEach (a => a.Stop ());
+		var bird = GameObject.FindGameObjectsWithTag ("bird") [0].transform;
+		var world = "\n  sounds: " + string.Join (" ", sounds.Select (a => a.name)) + " | shake " + P (g.camMan.screenShake) + " | "
+			+ string.Join (", ", g.props.Cast<Transform> ().Select (p => p.name + " heading " + Heading (p) + " height " + P (p.position.y))) + " | bird " + P (bird.position) + " heading " + Heading (bird);
 		var panels = new[] { s.menu, s.menu_main, s.menu_pick, s.menu_options, s.backButton, s.game, s.death }.Where (p => p.activeInHierarchy).Select (p => p.name);
 		var text = g.gameState + " | panels: " + string.Join (" ", panels) + " | countdown '" + g.countDown.text + "' Score " + s.Score.text + " Health " + s.Health.text
 			+ " power '" + s.powerTex.text + "' final score '" + g.ScoreText.text + "'" + (g.tutorial.activeInHierarchy ? " | TUTORIAL: jump!" : "") + (g.outofBounds.activeInHierarchy ? " | OUT OF BOUNDS" : "");
 		if (g.worm.segments.Count == 0) {
-			return text;
+			return text + world;
 		}
 		var head = g.worm.segments [0].position;
-		var forward = g.camMan.camRot.forward;
 		var near = g.Collidables.OrderBy (c => Vector3.Distance (c.position, head)).FirstOrDefault ();
 		return text + "\n  worm " + g.currentWorm.myType + " x" + g.worm.segments.Count + " head " + P (head) + (g.input.jumping ? " JUMPING" : " underground")
-			+ " | camera heading " + P (Mathf.Atan2 (forward.x, forward.z) * Mathf.Rad2Deg) + " | nearest " + (near ? near.name + " at " + P (near.position - head) : "none")
-			+ " | gunslingers " + g.Collidables.Count (c => c.name == "GunSlinger") + " riders " + g.Collidables.Count (c => c.name == "Horseback");
+			+ " | camera heading " + Heading (g.camMan.camRot) + " | nearest " + (near ? near.name + " at " + P (near.position - head) : "none")
+			+ " | gunslingers " + g.Collidables.Count (c => c.name == "GunSlinger") + " riders " + g.Collidables.Count (c => c.name == "Horseback") + world;
 	}
 
 	static GameObject Obj (string name, Transform parent = null, bool active = true)

@@ -141,8 +141,9 @@ public class GameTests
 		var screen = Run ("jump");
 		Assert.DoesNotContain ("TUTORIAL", screen);
 		Assert.Contains ("JUMPING", screen);
+		Assert.Contains ("sounds: breach", screen);
 		Assert.InRange (float.Parse (game.screen.powerTex.text, System.Globalization.CultureInfo.InvariantCulture), 0.5f, 1f);
-		Assert.True (game.soundManager.breach.isPlaying && game.worm.stiff && game.camMan.screenShake > 0f);
+		Assert.True (game.worm.stiff && game.camMan.screenShake > 0f);
 		Assert.Equal (1, Count ("dirt1") + Count ("dirt2"));
 		for (var i = 1; i < game.worm.segments.Count; i++) {
 			Assert.Equal (0.1f, Vector3.Distance (game.worm.segments [i].position, game.worm.segments [i - 1].position), 3);
@@ -377,18 +378,14 @@ public class GameTests
 	{
 		Play ();
 		game.camMan.camRot.rotation = Quaternion.identity;
-		var crashes = 0;
+		var screens = "";
 		for (var i = 0; i < 6; i++) {
 			game.worm.wormieLeader.transform.position = new Vector3 (-40f, -1f, 19f);
-			Run ("release");
-			Run ("wait 0.5");
-			Run ("drag 120 220");
-			Run ("jump");
+			screens += Run ("release") + Run ("wait 0.5") + Run ("drag 120 220") + Run ("jump");
 			Land ();
-			crashes = Count ("Debris");
 		}
-		Assert.InRange (crashes, 2, 12);
-		Assert.True (game.soundManager.buildingD.All (s => s.isPlaying));
+		Assert.InRange (Count ("Debris"), 2, 12);
+		Assert.True (screens.Contains ("crash1") && screens.Contains ("crash2"));
 	}
 
 	[Fact]
