@@ -198,7 +198,7 @@ public static class Example
 			Box (name, g.buildings, new Vector3 (-40f + 20f * i, 3f, 30f), new Vector3 (8f, 6f, 8f)).tag = "BUILDING";
 		}
 		g.props = Obj ("props").transform;
-		Obj ("POST", g.props).transform.position = new Vector3 (-20f, 1f, 10f);
+		Obj ("POST", g.props).transform.position = new Vector3 (-20f, 0f, 10f);
 		Add<Rigidbody> ("BARREL", g.props).transform.position = new Vector3 (-16f, 0f, 10f);
 		Add<Rigidbody> ("CART", g.props).transform.position = new Vector3 (-12f, 0f, 10f);
 
