@@ -37,11 +37,17 @@ public static class Example
 	{
 		var word = line.Split (' ', System.StringSplitOptions.RemoveEmptyEntries);
 		var frames = 1;
+		// A button takes a press only while it shows.
+		var s = game.screen;
+		var buttons = new Dictionary<string, GameObject> { ["start"] = s.menu_main, ["options"] = s.menu_main, ["pick"] = s.menu_pick, ["back"] = s.backButton, ["reset"] = s.death };
+		if (buttons.TryGetValue (word.FirstOrDefault () ?? "", out var button) && !button.activeInHierarchy) {
+			return "that button does not show now";
+		}
 		try {
 			float N (int i) => float.Parse (word [i], CultureInfo.InvariantCulture);
 			switch (word.FirstOrDefault ()) {
 			case "start": game.MENU_START (); break;
-			case "pick": game.WORM_PICK ((int)N (1)); break;
+			case "pick" when new[] { "0", "1", "2" }.Contains (word.ElementAtOrDefault (1)): game.WORM_PICK ((int)N (1)); break;
 			case "options": game.MENU_OPTIONS (); break;
 			case "back": game.MENU_BACK (); break;
 			case "reset":

@@ -92,7 +92,7 @@ public class GameTests
 		}
 		var kinds = new System.Collections.Generic.HashSet<wormType> ();
 		for (var i = 0; i < 8; i++) {
-			Run ("reset");
+			Example.Begin ();
 			Run ("start");
 			kinds.Add (game.currentWorm.myType);
 		}
