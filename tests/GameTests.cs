@@ -31,14 +31,12 @@ public class GameTests
 
 	static float Bearing (Transform from, Vector3 to) => Vector3.Distance (from.forward, (to - from.position).normalized);
 
-	/// <summary>Runs frames until the worm lands, and returns how many ran.</summary>
-	static int Land ()
+	/// <summary>Runs frames until the worm lands.</summary>
+	static void Land ()
 	{
-		var frames = 0;
-		for (; game.input.jumping && frames < 500; frames++) {
+		for (var frames = 0; game.input.jumping && frames < 500; frames++) {
 			PlayerLoop.Frame ();
 		}
-		return frames;
 	}
 
 	/// <summary>The highest a body rises over the given frames.</summary>
@@ -52,7 +50,7 @@ public class GameTests
 		return top;
 	}
 
-	static GAME_BOMB Bomb (Vector3 at) => Object.Instantiate (game.prefabs.horse_victim.GetComponent<GAME_HORSE> ().bomb, at, Quaternion.identity).GetComponent<GAME_BOMB> ();
+	static void Bomb (Vector3 at) => Object.Instantiate (game.prefabs.horse_victim.GetComponent<GAME_HORSE> ().bomb, at, Quaternion.identity);
 
 	[Fact]
 	public void MenuShowsTurnsAndTintsTheBuildings ()
