@@ -152,7 +152,7 @@ public static class Example
 		s.joystick = Add<Image> ("joystick", s.game.transform);
 		s.joystick.rectTransform.sizeDelta = new Vector2 (200f, 200f);
 		s.joystick.rectTransform.anchoredPosition = new Vector2 (20f, 20f);
-		Add<Image> ("knob", s.joystick.transform).rectTransform.pivot = new Vector2 (0.5f, 0.5f);
+		Add<Image> ("knob", s.joystick.transform);
 		g.screen = s;
 		g.countDown = Add<Text> ("countDown", s.game.transform);
 		g.ScoreText = Add<Text> ("ScoreText", s.death.transform);
