@@ -28,8 +28,8 @@ public GameObject explosion;
 		        var dir = (p.transform.position - transform.position).normalized;
 		      // The upward push scales with mass but the outward push does not, so heavy props
 		      // rise at the same rate yet drift less.
-		      p.GetComponent<Rigidbody>().AddForce( Vector3.up * p.GetComponent<Rigidbody>().mass * 150f * Time.deltaTime + dir * 170f * Time.deltaTime,ForceMode.Impulse);
-		      p.GetComponent<Rigidbody>().AddTorque(new Vector3(Random.Range(-1f,1f),Random.Range(-1f,1f),Random.Range(-1f,1f)) * p.GetComponent<Rigidbody>().mass * 3f * Time.deltaTime,ForceMode.Impulse);
+		      p.GetComponent<Rigidbody>().AddForce( Vector3.up * p.GetComponent<Rigidbody>().mass * 150f * Time.fixedDeltaTime + dir * 170f * Time.fixedDeltaTime,ForceMode.Impulse);
+		      p.GetComponent<Rigidbody>().AddTorque(new Vector3(Random.Range(-1f,1f),Random.Range(-1f,1f),Random.Range(-1f,1f)) * p.GetComponent<Rigidbody>().mass * 3f * Time.fixedDeltaTime,ForceMode.Impulse);
 		      }
 		    }
 		  }

@@ -70,7 +70,7 @@ public bool bomber;
 		if(bomber) {
 		var b = Instantiate( bomb, transform.position + transform.forward * 0.5f + transform.up * 1.4f, transform.rotation );
 		Vector3 direction = (GAME_MANAGER.manager.worm.segments[0].position - transform.position).normalized;
-		b.GetComponent<Rigidbody>().AddForce( direction * 350f * Time.deltaTime, ForceMode.Impulse );
+		b.GetComponent<Rigidbody>().AddForce( direction * 350f * Time.fixedDeltaTime, ForceMode.Impulse );
 		} else {
 		var b = Instantiate( bullet, transform.position + transform.forward * 0.5f, transform.rotation );
 		// Each bullet aims at one of the first three segments, chosen at random.

@@ -418,15 +418,15 @@ public class GAME_MANAGER : MonoBehaviour
 				} else if (prop.transform.name == "BARREL") {
 					var distance = Vector3.Distance (worm.segments [0].transform.position, prop.position);
 					if (distance <= 6f && !input.jumping) {
-						prop.GetComponent<Rigidbody> ().AddForce (Vector3.up * prop.GetComponent<Rigidbody> ().mass * 100f * Time.deltaTime, ForceMode.Impulse);
-						prop.GetComponent<Rigidbody> ().AddTorque (new Vector3 (Random.Range (-1f, 1f), Random.Range (-1f, 1f), Random.Range (-1f, 1f)) * prop.GetComponent<Rigidbody> ().mass * 1f * Time.deltaTime, ForceMode.Impulse);
+						prop.GetComponent<Rigidbody> ().AddForce (Vector3.up * prop.GetComponent<Rigidbody> ().mass * 100f * Time.fixedDeltaTime, ForceMode.Impulse);
+						prop.GetComponent<Rigidbody> ().AddTorque (new Vector3 (Random.Range (-1f, 1f), Random.Range (-1f, 1f), Random.Range (-1f, 1f)) * prop.GetComponent<Rigidbody> ().mass * 1f * Time.fixedDeltaTime, ForceMode.Impulse);
 					}
 				} else if (prop.transform.name == "CART") {
 					var distance = Vector3.Distance (worm.segments [0].transform.position, prop.position);
 					if (distance <= 6f && !input.jumping) {
 
-						prop.GetComponent<Rigidbody> ().AddForce (Vector3.up * prop.GetComponent<Rigidbody> ().mass * 100f * Time.deltaTime, ForceMode.Impulse);
-						prop.GetComponent<Rigidbody> ().AddTorque (new Vector3 (Random.Range (-1f, 1f), Random.Range (-1f, 1f), Random.Range (-1f, 1f)) * prop.GetComponent<Rigidbody> ().mass * 1f * Time.deltaTime, ForceMode.Impulse);
+						prop.GetComponent<Rigidbody> ().AddForce (Vector3.up * prop.GetComponent<Rigidbody> ().mass * 100f * Time.fixedDeltaTime, ForceMode.Impulse);
+						prop.GetComponent<Rigidbody> ().AddTorque (new Vector3 (Random.Range (-1f, 1f), Random.Range (-1f, 1f), Random.Range (-1f, 1f)) * prop.GetComponent<Rigidbody> ().mass * 1f * Time.fixedDeltaTime, ForceMode.Impulse);
 					}
 				}
 			}
@@ -672,8 +672,8 @@ public class GAME_MANAGER : MonoBehaviour
 				if (distance <= 7f && !input.jumping) {
 
 					// A landing pushes props within 7 units at 2.2× the force used in PropUpdate.
-					prop.GetComponent<Rigidbody> ().AddForce (Vector3.up * prop.GetComponent<Rigidbody> ().mass * 220f * Time.deltaTime, ForceMode.Impulse);
-					prop.GetComponent<Rigidbody> ().AddTorque (new Vector3 (Random.Range (-1f, 1f), Random.Range (-1f, 1f), Random.Range (-1f, 1f)) * prop.GetComponent<Rigidbody> ().mass * 3f * Time.deltaTime, ForceMode.Impulse);
+					prop.GetComponent<Rigidbody> ().AddForce (Vector3.up * prop.GetComponent<Rigidbody> ().mass * 220f * Time.fixedDeltaTime, ForceMode.Impulse);
+					prop.GetComponent<Rigidbody> ().AddTorque (new Vector3 (Random.Range (-1f, 1f), Random.Range (-1f, 1f), Random.Range (-1f, 1f)) * prop.GetComponent<Rigidbody> ().mass * 3f * Time.fixedDeltaTime, ForceMode.Impulse);
 				}
 			}
 		}

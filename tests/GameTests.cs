@@ -150,7 +150,9 @@ public class GameTests
 		Assert.False (game.worm.stiff);
 		var barrel = game.props.Cast<Transform> ().First (p => p.name == "BARREL");
 		barrel.position = new Vector3 (head.position.x + 4f, 0f, head.position.z);
+		Time.deltaTime = 0.01f;
 		Land ();
+		Time.deltaTime = 0.02f;
 		Assert.True (game.soundManager.landing.isPlaying);
 		Assert.Equal (2, Count ("dirt1") + Count ("dirt2"));
 		Assert.True (Highest (barrel, 20) > 0.5f);
@@ -294,6 +296,10 @@ public class GameTests
 		}
 		Assert.Equal ("4", game.screen.Health.text);
 		Assert.True (Count ("explosion") > 0);
+		Time.deltaTime = 0.01f;
+		bomber.Shoot ();
+		Time.deltaTime = 0.02f;
+		Assert.Equal (7f, GameObject.FindGameObjectsWithTag ("Untagged").Last (b => b.name == "bomb").GetComponent<Rigidbody> ().velocity.magnitude, 3);
 		Run ("jump");
 		bomber.transform.position = head.position;
 		Run ("wait 0.1");

@@ -52,6 +52,7 @@ namespace UnityEngine
 	{
 		public static float time;
 		public static float deltaTime = 0.02f;
+		public static float fixedDeltaTime = 0.02f;
 	}
 
 	public enum KeyCode { Space }
