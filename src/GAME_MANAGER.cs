@@ -115,7 +115,7 @@ public class GAME_MANAGER : MonoBehaviour
 		worm.wormieLeader.transform.position = new Vector3 (Random.Range (-75f, 75f), 0, Random.Range (-75f, 75f));
 		currentWorm.col = WormColors.Evaluate (Random.Range (0f, 1f));
 		for (var i = 0; i < currentWorm.startingLength; i++) {
-			var segs = Instantiate (worm.segment, worm.wormieLeader.transform.position, transform.rotation) as GameObject;
+			var segs = Instantiate (worm.segment, worm.wormieLeader.transform.position, transform.rotation);
 			segs.transform.localScale = segs.transform.localScale * currentWorm.startingMass;
 			segs.GetComponent<MeshRenderer> ().material.SetColor ("_COL", currentWorm.col); 
 			segs.transform.name = "SEGMENT";
@@ -138,7 +138,7 @@ public class GAME_MANAGER : MonoBehaviour
 			if (Physics.Raycast (postit, -Vector3.up, out hit)) {
 				postit = hit.point + (Vector3.up * 1.3f);
 			}
-			var building = Instantiate (prefabs.foot_victim, postit, transform.rotation) as GameObject;
+			var building = Instantiate (prefabs.foot_victim, postit, transform.rotation);
 			building.GetComponent<MeshRenderer> ().material.SetColor ("_COL", Color.red);
 			Collidables.Add (building.transform);
 			building.transform.name = "Victim";
@@ -225,7 +225,7 @@ public class GAME_MANAGER : MonoBehaviour
 					camMan.screenShake = 1f;
 					// Random.Range with int bounds excludes the upper bound, so only the first two
 					// dirt prefabs are ever chosen.
-					var d = Instantiate (dirt [Random.Range (0, 2)], worm.wormieLeader.transform.position + (-Vector3.up * 1.2f), Quaternion.identity) as GameObject;
+					var d = Instantiate (dirt [Random.Range (0, 2)], worm.wormieLeader.transform.position + (-Vector3.up * 1.2f), Quaternion.identity);
 					Destroy (d.gameObject, 5);
 					foreach (AudioSource roar in soundManager.roars) {
 						roar.Stop ();
@@ -297,7 +297,7 @@ public class GAME_MANAGER : MonoBehaviour
 					Destroy (victim.GetComponent<GAME_HORSE> ().myCart.gameObject, 5f);
 				}
 
-				var bl = Instantiate (prefabs.blood, vt.position, Random.rotation) as GameObject;
+				var bl = Instantiate (prefabs.blood, vt.position, Random.rotation);
 				Destroy (bl.gameObject, 3f);
 				// Each kill gives 6 health, capped at maxHull, plus 30 score and 150 blood
 				// emission, which then decays toward zero.
@@ -324,7 +324,7 @@ public class GAME_MANAGER : MonoBehaviour
 				
 
 					if (Time.time > nextFire) {
-						var p = Instantiate (Debris, worm.segments [0].position, Random.rotation) as GameObject;
+						var p = Instantiate (Debris, worm.segments [0].position, Random.rotation);
 						Destroy(p, 5);
 						nextFire = Time.time + fireRate;
 						soundManager.buildingD [Random.Range (0, soundManager.buildingD.Count)].Play ();
@@ -500,7 +500,7 @@ public class GAME_MANAGER : MonoBehaviour
 		}
 		yield return new WaitForSeconds (0.25f);
 		foreach (Transform child in worm.segments) {
-			var segs = Instantiate (prefabs.wormDeath, child.position, Random.rotation) as GameObject;
+			var segs = Instantiate (prefabs.wormDeath, child.position, Random.rotation);
 			Destroy (segs, 15);
 			Destroy (child.gameObject);
 
@@ -521,7 +521,7 @@ public class GAME_MANAGER : MonoBehaviour
 			if (Physics.Raycast (postit, -Vector3.up, out hit)) {
 				postit = hit.point + (Vector3.up * 1.3f);
 			}
-			var victim = Instantiate (prefabs.foot_victim, postit, transform.rotation) as GameObject;
+			var victim = Instantiate (prefabs.foot_victim, postit, transform.rotation);
 			victim.GetComponent<MeshRenderer> ().material.SetColor ("_COL", Color.red);
 			Collidables.Add (victim.transform);
 			victim.transform.name = "Victim";
@@ -537,7 +537,7 @@ public class GAME_MANAGER : MonoBehaviour
 			if (Physics.Raycast (postit, -Vector3.up, out hit)) {
 				postit = hit.point + (Vector3.up * 1.3f);
 			}
-			var victim = Instantiate (prefabs.foot_victim, postit, transform.rotation) as GameObject;
+			var victim = Instantiate (prefabs.foot_victim, postit, transform.rotation);
 			victim.GetComponent<MeshRenderer> ().material.SetColor ("_COL", Color.green);
 			victim.transform.name = "GunSlinger";
 			Collidables.Add (victim.transform);
@@ -547,7 +547,7 @@ public class GAME_MANAGER : MonoBehaviour
 			if (Physics.Raycast (postit, -Vector3.up, out hit)) {
 				postit = hit.point + (Vector3.up * 1.3f);
 			}
-			var victim = Instantiate (prefabs.horse_victim, postit, transform.rotation) as GameObject;
+			var victim = Instantiate (prefabs.horse_victim, postit, transform.rotation);
 			victim.transform.name = "Horseback";
 			Collidables.Add (victim.transform);
 		}
@@ -561,7 +561,7 @@ public class GAME_MANAGER : MonoBehaviour
 		// before the new one is appended.
 		if (worm.segments.Count < currentWorm.maxLength) {
 			worm.segments [worm.segments.Count - 1].GetComponent<GAME_SEGMENT> ().ChangeTail ();
-			var segs = Instantiate (worm.segment, worm.segments [worm.segments.Count - 1].position, worm.segments [worm.segments.Count - 1].rotation) as GameObject;
+			var segs = Instantiate (worm.segment, worm.segments [worm.segments.Count - 1].position, worm.segments [worm.segments.Count - 1].rotation);
 			worm.segments.Add (segs.transform);
 			segs.GetComponent<GAME_SEGMENT> ().setTail ();
 			// The new segment is sized from the starting mass, but AddMass immediately rescales
@@ -651,7 +651,7 @@ public class GAME_MANAGER : MonoBehaviour
 			// Raises the leader 0.25 units above the ground point so the landing check in Update
 			// does not fire on the launch frame.
 			worm.wormieLeader.transform.position = worm.groundData + (worm.wormieLeader.transform.up * 0.25f);
-			var d = Instantiate (dirt [Random.Range (0, 2)], worm.wormieLeader.transform.position + (-Vector3.up * 1.2f), Quaternion.identity) as GameObject;
+			var d = Instantiate (dirt [Random.Range (0, 2)], worm.wormieLeader.transform.position + (-Vector3.up * 1.2f), Quaternion.identity);
 			Destroy (d.gameObject, 5);
 			worm.wormieLeader.GetComponent<Rigidbody> ().isKinematic = false;
 			worm.wormieLeader.GetComponent<Rigidbody> ().AddForce (transform.up * 1000 * power * currentWorm.jumpPower * Time.deltaTime, ForceMode.Impulse);
