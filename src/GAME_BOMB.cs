@@ -34,7 +34,7 @@ public GameObject explosion;
 		    }
 		  }
 		}
-		var exp = Instantiate( explosion, transform.position, Quaternion.identity );
+		Instantiate( explosion, transform.position, Quaternion.identity );
 		Destroy( gameObject );
 	}
 }

@@ -290,14 +290,13 @@ public class GAME_MANAGER : MonoBehaviour
 			// leader.
 			if (distance <= 2f && input.jumping) 
 			{
-				var vt = victim;
 				scoreAnim.transform.localScale = new Vector3 (1.5f, 1.5f, 1.5f);
 				AddSegment ();
 				if (victim.transform.name == "Horseback" && victim.GetComponent<GAME_HORSE> ().myCart) {
 					Destroy (victim.GetComponent<GAME_HORSE> ().myCart.gameObject, 5f);
 				}
 
-				var bl = Instantiate (prefabs.blood, vt.position, Random.rotation);
+				var bl = Instantiate (prefabs.blood, victim.position, Random.rotation);
 				Destroy (bl.gameObject, 3f);
 				// Each kill gives 6 health, capped at maxHull, plus 30 score and 150 blood
 				// emission, which then decays toward zero.
@@ -306,7 +305,7 @@ public class GAME_MANAGER : MonoBehaviour
 				Collidables.Remove (victim.transform);
 				score += 30;
 				killCount += 1;
-				Destroy (vt.gameObject);	
+				Destroy (victim.gameObject);	
 			
 				// CheckKills reads the updated killCount, so the kill counter must be incremented
 				// before this call.
