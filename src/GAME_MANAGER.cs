@@ -138,10 +138,10 @@ public class GAME_MANAGER : MonoBehaviour
 			if (Physics.Raycast (postit, -Vector3.up, out hit)) {
 				postit = hit.point + (Vector3.up * 1.3f);
 			}
-			var building = Instantiate (prefabs.foot_victim, postit, transform.rotation);
-			building.GetComponent<MeshRenderer> ().material.SetColor ("_COL", Color.red);
-			Collidables.Add (building.transform);
-			building.transform.name = "Victim";
+			var victim = Instantiate (prefabs.foot_victim, postit, transform.rotation);
+			victim.GetComponent<MeshRenderer> ().material.SetColor ("_COL", Color.red);
+			Collidables.Add (victim.transform);
+			victim.transform.name = "Victim";
 		}
 		InvokeRepeating ("WormUpdate", 0.01f, 0.01f);
 		InvokeRepeating ("PitchReading", 0.1f, 0.1f);
